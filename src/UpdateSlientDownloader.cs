@@ -1,0 +1,55 @@
+using Galdebex.AutoUpdater;
+using System;
+using System.Threading;
+
+namespace Galdebex.Updater
+{
+    public class UpdateSlientDownloader
+    {
+        AutoResetEvent signal = new AutoResetEvent(false);
+        Downloader downloader = new Downloader();
+        UpdatePackage package;
+        public UpdateSlientDownloader()
+        {
+            downloader.DownloadCompleted += downloader_DownloadCompleted;
+            UpdaterSystem.UpdateFileSystem.ReleaseUpdateFileCompleted += UpdateFileSystem_ReleaseUpdateFileCompleted;
+        }
+
+        private void UpdateFileSystem_ReleaseUpdateFileCompleted(object sender, EventArgs e)
+        {
+            signal.Set();
+        }
+
+        private void downloader_DownloadCompleted(object sender, DownloadCompletedEventArgs e)
+        {
+            package.LocalDownloadedFilePath = e.LocalDownloadedPackagePath;
+            UpdaterSystem.UpdateFileSystem.ReleaseZipToUpdateDir(package);
+        }
+
+        /// <summary>
+        /// Blocks the caller until ReleaseUpdateFileCompleted is raised. Returns at once if an
+        /// update already exists or no package is available. Exceptions are logged and swallowed.
+        /// </summary>
+        public void Download()
+        {
+            try
+            {
+                if (!UpdaterSystem.UpdateFileSystem.UpdateExists)
+                {
+                    package = UpdaterSystem.GetMainAppUpdatePackage();
+                    if (package != null)
+                    {
+                        // The package field is set before this call, because the completion
+                        // handler writes the local path onto it.
+                        downloader.StartDownload(package);
+                        signal.WaitOne();
+                    }
+                }
+            }
+            catch(Exception e)
+            {
+                LogHelper.LogEx(e);
+            }
+        }
+    }
+}
