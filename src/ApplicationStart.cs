@@ -50,8 +50,8 @@ namespace Galdebex.Updater
 
             Thread.CurrentThread.CurrentUICulture = culture;
             Galdebex.Updater.Properties.Resources.Culture = culture;
-            // Default prompts first. Silent goes straight to download and install. Any other type
-            // exits without opening a window.
+            // Default prompts first. Silent goes straight to download and install. SilentDownload
+            // only downloads and unpacks the package, without a window, and exits.
             switch (UpdateContext.UpdateType)
             {
                 case UpdateType.Default:
@@ -60,6 +60,9 @@ namespace Galdebex.Updater
                 case UpdateType.Silent:
                     DownloadReplace download = new DownloadReplace(UpdateContext.UpdateType);
                     new UpdateApplication().Run(download);
+                    break;
+                case UpdateType.SilentDownload:
+                    new UpdateSlientDownloader().Download();
                     break;
                 default:
                     break;

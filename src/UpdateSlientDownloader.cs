@@ -13,6 +13,10 @@ namespace Galdebex.Updater
         {
             downloader.DownloadCompleted += downloader_DownloadCompleted;
             UpdaterSystem.UpdateFileSystem.ReleaseUpdateFileCompleted += UpdateFileSystem_ReleaseUpdateFileCompleted;
+            // A failed download or unpacking ends the wait too, or the process would stay and
+            // keep every later updater from starting.
+            downloader.DownloadError += (s, e) => signal.Set();
+            UpdaterSystem.UpdateFileSystem.AutoUpdateError += (s, e) => signal.Set();
         }
 
         private void UpdateFileSystem_ReleaseUpdateFileCompleted(object sender, EventArgs e)
@@ -27,8 +31,9 @@ namespace Galdebex.Updater
         }
 
         /// <summary>
-        /// Blocks the caller until ReleaseUpdateFileCompleted is raised. Returns at once if an
-        /// update already exists or no package is available. Exceptions are logged and swallowed.
+        /// Blocks the caller until the package is unpacked, or its download or unpacking fails.
+        /// Returns at once if an update already exists or no package is available. Exceptions are
+        /// logged and swallowed.
         /// </summary>
         public void Download()
         {

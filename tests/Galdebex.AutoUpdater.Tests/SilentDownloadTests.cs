@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
 using Galdebex.Updater;
 using Xunit;
 
@@ -29,6 +31,17 @@ namespace Galdebex.AutoUpdater.Tests
             new UpdateSlientDownloader().Download();
 
             Assert.Equal("2.0.0.0", UpdaterSystem.GetDownloadedUpdates().Version);
+        }
+
+        [Fact]
+        public void FailedDownloadOrUnpackingEndsTheWait()
+        {
+            WriteFeed("2.0.0.0");
+            Assert.True(Task.Run(() => new UpdateSlientDownloader().Download()).Wait(TimeSpan.FromSeconds(10)));
+
+            File.WriteAllText(Path.Combine(Root, "server", "package.zip"), "not a zip");
+            Assert.True(Task.Run(() => new UpdateSlientDownloader().Download()).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Null(UpdaterSystem.GetDownloadedUpdates());
         }
     }
 }
