@@ -112,7 +112,7 @@ namespace Galdebex.Updater
 
             //更新日志比较长，仅显示前面部分
             Match match = Regex.Match(updatePackage.Features, "(升级内容：[\\s\\S]*?)八爪鱼团队感谢您的支持！并祝您工作生活愉快！", RegexOptions.Multiline);
-            string content = match != null && match.Groups.Count == 2 ? match.Groups[1].Value : updatePackage.Features;
+            string content = match.Success ? match.Groups[1].Value : updatePackage.Features;
             List<string> contents = content.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
             // A mandatory update gets the notice and a blank line on top. The inserts go in
