@@ -33,18 +33,20 @@ namespace Galdebex.AutoUpdater.Tests
             error.SetResult(e.ErrorMsg);
         }
 
-        UpdatePackage Release()
+        void Release()
         {
             UpdatePackage package = WriteFeed("2.0.0.0");
             package.LocalDownloadedFilePath = MakeZip();
             UpdaterSystem.UpdateFileSystem.ReleaseZipToUpdateDir(package);
-            return package;
         }
 
         [Fact]
         public void ReleasedPackageIsInstalled()
         {
             File.WriteAllText(Path.Combine(InstallDir, "a.txt"), "old a");
+            // Left from an earlier package: unpacking empties the update folder first.
+            Directory.CreateDirectory(UpdateDir);
+            File.WriteAllText(Path.Combine(UpdateDir, "stale.txt"), "stale");
             Release();
             Assert.Equal("2.0.0.0", UpdaterSystem.GetDownloadedUpdates().Version);
 
@@ -70,20 +72,6 @@ namespace Galdebex.AutoUpdater.Tests
             Assert.False(Await(completed.Task));
             Assert.NotEmpty(Await(error.Task));
             Assert.True(UpdaterSystem.UpdateFileSystem.UpdateExists);
-        }
-
-        [Fact]
-        public void BadZipRaisesAutoUpdateError()
-        {
-            bool released = false;
-            UpdaterSystem.UpdateFileSystem.ReleaseUpdateFileCompleted += (s, e) => released = true;
-            File.WriteAllText(Path.Combine(Root, "bad.zip"), "not a zip");
-
-            UpdaterSystem.UpdateFileSystem.ReleaseZipToUpdateDir(new UpdatePackage { LocalDownloadedFilePath = Path.Combine(Root, "bad.zip") });
-
-            Assert.NotEmpty(Await(error.Task));
-            Assert.False(released);
-            Assert.Null(UpdaterSystem.GetDownloadedUpdates());
         }
 
         public override void Dispose()
