@@ -24,7 +24,6 @@ namespace Galdebex.Updater
         private void UpdateApplication_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
             Environment.Exit(0);
-            return;
         }
     }
 
@@ -36,17 +35,15 @@ namespace Galdebex.Updater
 
             // The count includes this process, so two or more means another process with the same
             // name is already running, and this one quits.
-            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length >= (2))
+            if (Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName).Length >= 2)
             {
                 return;
             }
 
             UpdaterSystem.ParseStartupOptions(args);
-            CultureInfo culture = null;
             // The culture is set before any window is created, so resource strings load in
             // Chinese.
-            culture = new CultureInfo("zh-CN");
-            System.Drawing.Font systemFont = new System.Drawing.Font("微软雅黑", 8.25f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point);
+            CultureInfo culture = new CultureInfo("zh-CN");
 
             Thread.CurrentThread.CurrentUICulture = culture;
             Galdebex.Updater.Properties.Resources.Culture = culture;
