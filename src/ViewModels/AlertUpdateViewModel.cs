@@ -19,7 +19,7 @@ namespace Galdebex.Updater.ViewModels
         private Visibility _updatesVisibility;
         private Visibility _checkUpdatsVisibility;
         private string _updateMessageText;
-        private Visibility _exitButtonEnabled;
+        private Visibility _exitButtonVisibility;
         public string Features
         {
             get { return _features; }
@@ -95,10 +95,10 @@ namespace Galdebex.Updater.ViewModels
 
         public Visibility ExitButtonVisibility
         {
-            get { return _exitButtonEnabled; }
+            get { return _exitButtonVisibility; }
             set
             {
-                _exitButtonEnabled = value;
+                _exitButtonVisibility = value;
                 this.RaisePropertyChanged("ExitButtonVisibility");
             }
         }
