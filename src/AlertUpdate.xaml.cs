@@ -49,8 +49,8 @@ namespace Galdebex.Updater
         {
             // Starts in the checking state: the notes panel is hidden, and there is no Exit button
             // until a result or a failure is known.
-            alertUpdateViewModel.UpdatesVisibility = System.Windows.Visibility.Hidden;
-            alertUpdateViewModel.CheckUpdatsVisibility = System.Windows.Visibility.Visible;
+            alertUpdateViewModel.UpdatesVisibility = Visibility.Hidden;
+            alertUpdateViewModel.CheckUpdatsVisibility = Visibility.Visible;
             alertUpdateViewModel.Height = 260;
             alertUpdateViewModel.ExitButtonVisibility = Visibility.Hidden;
             if (_updateType == UpdateType.Default)
@@ -84,10 +84,9 @@ namespace Galdebex.Updater
             {
                 // Any type other than Default skips the version check and always fetches the most
                 // recent package.
-                UpdatePackage recentUpdate;
                 ThreadPool.QueueUserWorkItem(v =>
                 {
-                    recentUpdate = UpdaterSystem.GetRecentUpdatePackage();
+                    UpdatePackage recentUpdate = UpdaterSystem.GetRecentUpdatePackage();
                     UpdateUI(recentUpdate);
                 });
             }
@@ -107,8 +106,8 @@ namespace Galdebex.Updater
                 return;
             }
 
-            alertUpdateViewModel.UpdatesVisibility = System.Windows.Visibility.Visible;
-            alertUpdateViewModel.CheckUpdatsVisibility = System.Windows.Visibility.Hidden;
+            alertUpdateViewModel.UpdatesVisibility = Visibility.Visible;
+            alertUpdateViewModel.CheckUpdatsVisibility = Visibility.Hidden;
 
             //更新日志比较长，仅显示前面部分
             Match match = Regex.Match(updatePackage.Features, "(升级内容：[\\s\\S]*?)八爪鱼团队感谢您的支持！并祝您工作生活愉快！", RegexOptions.Multiline);
@@ -123,7 +122,7 @@ namespace Galdebex.Updater
                 contents.Insert(0, Galdebex.Updater.Properties.Resources.MustUpdate);
             }
 
-            alertUpdateViewModel.Features = string.Join(Environment.NewLine, contents.ToArray());
+            alertUpdateViewModel.Features = string.Join(Environment.NewLine, contents);
 
             // Lines of 35 characters or more are counted twice, since they are expected to wrap.
             // For 6 lines with 2 long ones: 230 + 8 * 13 = 334, and the scroll area gets 234.
@@ -141,7 +140,7 @@ namespace Galdebex.Updater
             });
         }
 
-        private void Border_MouseLeftButtonDown_Update(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown_Update(object sender, MouseButtonEventArgs e)
         {
             // The main application is asked to exit before the download window opens. The new
             // window is shown before this one closes, so the application always has an open window
@@ -151,13 +150,13 @@ namespace Galdebex.Updater
             this.Close();
         }
 
-        private void Border_MouseLeftButtonDown_Exit(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown_Exit(object sender, MouseButtonEventArgs e)
         {
             Close();
             Environment.Exit(0);
         }
 
-        private void Border_MouseLeftButtonDown_Ignore(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void Border_MouseLeftButtonDown_Ignore(object sender, MouseButtonEventArgs e)
         {
             this.Close();
             Environment.Exit(0);
