@@ -357,7 +357,7 @@ namespace Galdebex.Updater.ViewModels
             {
                 this.DisplayText = string.Format("正在更新文件,{0}/{1}", e.UpdatedFileCount, e.Tatol);
                 // Equals UpdatedFileCount / Tatol * 100, truncated: 3 of 12 files gives 25.
-                this.ProgressValue = (int)(((double)e.UpdatedFileCount) * 0.1 / ((double)e.Tatol) * 1000);
+                this.ProgressValue = (int)(e.UpdatedFileCount * 0.1 / e.Tatol * 1000);
             }
             else
             {
