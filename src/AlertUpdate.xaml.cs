@@ -32,7 +32,7 @@ namespace Galdebex.Updater
             this.Loaded += AlertUpdate_Loaded;
             // Lets the borderless window be dragged from any point that does not handle the click
             // itself.
-            this.MouseLeftButtonDown += (e, p) => { DragMove(); };
+            this.MouseLeftButtonDown += (sender, args) => { DragMove(); };
 
             this.DataContext = alertUpdateViewModel;
             _updateType = updateType;

@@ -25,7 +25,7 @@ namespace Galdebex.Updater
         {
             InitializeComponent();
             this.Loaded += DownloadReplace_Loaded;
-            this.MouseLeftButtonDown += (e, p) => { DragMove(); };
+            this.MouseLeftButtonDown += (sender, args) => { DragMove(); };
 
             downloadViewModel = new DownloadReplaceViewModel(autoUpdateType, this);
 
@@ -39,7 +39,7 @@ namespace Galdebex.Updater
             autoUpdateType = type;
             InitializeComponent();
             this.Loaded += DownloadReplace_Loaded;
-            this.MouseLeftButtonDown += (e, p) => { DragMove(); };
+            this.MouseLeftButtonDown += (sender, args) => { DragMove(); };
 
             downloadViewModel = new DownloadReplaceViewModel(autoUpdateType,this);
 
