@@ -126,9 +126,9 @@ namespace Galdebex.Updater
 
             // Lines of 35 characters or more are counted twice, since they are expected to wrap.
             // For 6 lines with 2 long ones: 230 + 8 * 13 = 334, and the scroll area gets 234.
-            int length = contents.Where(p => p.Length >= 35).Count();
+            int longLineCount = contents.Where(p => p.Length >= 35).Count();
 
-            alertUpdateViewModel.Height = 230 + (contents.Count + length) * 13;
+            alertUpdateViewModel.Height = 230 + (contents.Count + longLineCount) * 13;
 
             alertUpdateViewModel.IgnoreVisibility = updatePackage.RequireUpdate ? Visibility.Hidden : Visibility.Visible;
 

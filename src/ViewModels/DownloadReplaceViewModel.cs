@@ -299,9 +299,9 @@ namespace Galdebex.Updater.ViewModels
         /// <summary>
         /// The package is kept so the completion handler can record the local file path on it.
         /// </summary>
-        public void Start(UpdatePackage needUpdagePackage)
+        public void Start(UpdatePackage needUpdatePackage)
         {
-            _needUpdatePackage = needUpdagePackage;
+            _needUpdatePackage = needUpdatePackage;
             downloader.StartDownload(_needUpdatePackage);
         }
         /// <summary>
